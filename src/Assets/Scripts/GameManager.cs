@@ -4,7 +4,7 @@ public static class GameManager {
 	
 	public static ControlLayout controlLayout;
 	//default value for handedness is right
-	public static Handedness handedness = Handedness.right;
+	public static Handedness handedness = Handedness.Right;
 	public static bool soundIsOff;
 	
 	public static float goldTime, silverTime, bronzeTime;

@@ -22,7 +22,7 @@ public class Tutorial : MonoBehaviour {
 	}
 	
 	void Start () {
-		shouldShowTips = true;
+		shouldShowTips = PlayerPrefs.GetString("ShouldShowTips") != "false";
 		tips = new List<UIButton>();
 		for(int i = 0; i < tipObjects.Count; i++){
 			GameObject currentTip = tipObjects[i];

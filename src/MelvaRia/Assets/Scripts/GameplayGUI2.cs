@@ -159,7 +159,7 @@ public class GameplayGUI2 : MonoBehaviour {
             GameManager.GlobalScale = 4;
         }
         
-        scaleFactor = UI.scaleFactor / 2;
+        scaleFactor = UI.scaleFactor / 2f;
         scaleFactorVector3 = new Vector3(scaleFactor, scaleFactor, 1);
         padding = (int)(10 * scaleFactor);
 

@@ -1,0 +1,4 @@
+public struct EngineStatus {
+	public float rpm;
+	public bool isThrottleDown;
+}

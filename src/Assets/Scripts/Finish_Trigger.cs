@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Finish_Trigger : MonoBehaviour {
+
+	void OnTriggerEnter () {
+		EventManager.FireFinished();
+	}
+}

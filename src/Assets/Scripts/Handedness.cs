@@ -1,0 +1,5 @@
+// In the order of the handedness button's states: "righty.png", "lefty.png"
+public enum Handedness {
+	Right,
+	Left
+}

@@ -1,0 +1,4 @@
+public class HighScoreInfo {
+	public float time;
+	public string timeString;
+}
