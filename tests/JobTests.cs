@@ -27,6 +27,8 @@ public class JobTests
 			Assert.Contains("texture background with words", home);
 			Assert.Contains("Swarm store is not available here", play.Do("tap donate.png"));
 			Assert.Contains("Swarm dashboard is not available here", play.Do("tap promo_top_left.png"));
+			Assert.Contains("sprite RacersHandbookOpen.png", play.Do("tap RacersHandbook.png", "wait 1.1", "screen"));
+			play.Do("tap RacersHandbookOpen.png", "tap RacersHandbookOpen.png", "tap RacersHandbookOpen.png", "wait 1.1");
 			play.Do("key escape");
 			Assert.True(play.Quit);
 		}
@@ -137,6 +139,10 @@ public class JobTests
 			Assert.Contains("sprite Start.png", race);
 			Assert.Contains("sprite adjustTuning.png", race);
 			Assert.Contains("sprite openMenu.png", race);
+			string tuning = play.Do("tap adjustTuning.png", "wait 1.1", "screen");
+			Assert.Contains("sprite drop.png", tuning);
+			Assert.DoesNotContain("sprite back.png", tuning);
+			Assert.Contains("sprite Start.png", play.Do("tap continue.png", "wait 1.1", "screen"));
 		}
 	}
 
@@ -157,6 +163,8 @@ public class JobTests
 			Assert.Contains("targetAngularVelocity = (-160.0, 0.0, 0.0)", wheel);
 			Assert.Contains("angularXDrive = (mode None, spring 0, damper 0, maximumForce 506)", wheel);
 			Assert.Contains("text \"+10\"", play.Do("tap resetHazard.png", "wait 1.1", "screen"));
+			GameObject.Find("Vehicle Holder").transform.position = new Vector3(0, 0, 60);
+			Assert.Contains("sprite prog bar.png (x:470, y:620, width:20, height:20) value 0.5", play.Do("wait 0.1", "screen"));
 		}
 	}
 
@@ -198,6 +206,10 @@ public class JobTests
 			string courses = play.Courses().Screen();
 			Assert.Contains("text \"Course 2\"", courses);
 			Assert.Contains("model Medal(Clone) gold", courses);
+			play.Do("tap levelButtonUp.png 1");
+			Assert.Equal(2, LevelManager.LevelToLoad);
+			Assert.Contains("text \"Best Time: 0:10.", play.Do("tap levelButtonUp.png 1", "screen"));
+			Assert.Equal(1, LevelManager.LevelToLoad);
 		}
 	}
 
@@ -256,6 +268,8 @@ public class JobTests
 			Assert.Contains("Spark(Clone)", play.Do("inspect"));
 			play.Do("wait 1.1");
 			Assert.DoesNotContain("Spark(Clone)", play.Do("inspect"));
+			Assert.Contains("Dirt Spray(Clone)", play.Do("collide \"Rear Left Wheel\" Dirt 2", "inspect"));
+			Assert.DoesNotContain("Spark(Clone)", play.Do("collide \"Rear Left Wheel\" Rock 0.6", "inspect"));
 		}
 	}
 
