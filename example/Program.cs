@@ -58,7 +58,14 @@ Names with spaces go in quotes: trigger ""LEVEL Finish Line""";
 		{
 			if (line.Trim().Length == 0) continue;
 			Console.WriteLine("> " + line);
-			if (!game.Run(line)) break;
+			try
+			{
+				if (!game.Run(line)) break;
+			}
+			catch (Exception e) when (e is FormatException || e is ArgumentOutOfRangeException)
+			{
+				Console.WriteLine("could not read that command (help lists them)");
+			}
 		}
 		if (game.Quit) Console.WriteLine("(the game has quit)");
 		PlayerPrefs.Save();
@@ -69,7 +76,6 @@ Names with spaces go in quotes: trigger ""LEVEL Finish Line""";
 	{
 		List<string> words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
 		string command = words[0];
-		float number;
 		switch (command)
 		{
 			case "help": output.WriteLine(Help); break;
@@ -77,6 +83,7 @@ Names with spaces go in quotes: trigger ""LEVEL Finish Line""";
 			case "screen": Screen(); break;
 			case "wait": Frames(Seconds(words[1])); break;
 			case "key":
+				if (words.Count < 2 || words[1] != "escape") { output.WriteLine("the game reads only escape"); break; }
 				Input.PressKey(KeyCode.Escape);
 				Frames(1);
 				break;
@@ -86,7 +93,7 @@ Names with spaces go in quotes: trigger ""LEVEL Finish Line""";
 				int nth = words.Count > (hold ? 4 : 2) ? int.Parse(words[hold ? 4 : 2]) : 1;
 				UISprite sprite = Sprite(words[1], nth);
 				if (sprite == null) { output.WriteLine("no visible sprite shows " + words[1]); break; }
-				Touch(sprite, hold ? float.Parse(words[2]) : -1, hold ? Seconds(words[3]) : 0);
+				Touch(sprite, hold ? Number(words[2]) : -1, hold ? Seconds(words[3]) : 0);
 				break;
 			case "trigger":
 			case "collide":
@@ -94,9 +101,9 @@ Names with spaces go in quotes: trigger ""LEVEL Finish Line""";
 				GameObject other = words.Count > 2 ? GameObject.Find(words[2]) : null;
 				if (target == null || (words.Count > 2 && other == null)) { output.WriteLine("no such object in the scene"); break; }
 				if (command == "trigger") Host.Send(target, "OnTriggerEnter", other == null ? null : other.GetComponent<Collider>());
-				else if (float.TryParse(words[3], out number))
+				else
 				{
-					Collision collision = new Collision { transform = other.transform, relativeVelocity = new Vector3(0, 0, number) };
+					Collision collision = new Collision { transform = other.transform, relativeVelocity = new Vector3(0, 0, Number(words[3])) };
 					collision.contacts = new[] { new ContactPoint { point = target.transform.position, normal = Vector3.up } };
 					Host.Send(target, "OnCollisionStay", collision);
 				}
@@ -111,7 +118,8 @@ Names with spaces go in quotes: trigger ""LEVEL Finish Line""";
 		return true;
 	}
 
-	static int Seconds(string word) { return (int)Math.Round(float.Parse(word) / Host.FrameTime); }
+	static float Number(string word) { return float.Parse(word, System.Globalization.CultureInfo.InvariantCulture); }
+	static int Seconds(string word) { return (int)Math.Round(Number(word) / Host.FrameTime); }
 
 	void Frames(int count)
 	{

@@ -211,7 +211,7 @@ public class RuleTests
 	}
 
 	[Theory]
-	[InlineData(480, 320, 1)]
+	[InlineData(960, 640, 2)]
 	[InlineData(1280, 800, 3)]
 	[InlineData(2048, 1536, 4)]
 	public void TheScreenWidthSetsTheUIScale(int width, int height, int scale)
