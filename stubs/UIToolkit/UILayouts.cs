@@ -89,10 +89,7 @@ public class UIVerticalLayout : UIAbstractContainer
 	public UIVerticalLayout(int spacing) : base(spacing, false) { }
 }
 
-public class UIScrollableVerticalLayout : UIVerticalLayout
-{
-	public UIScrollableVerticalLayout(int spacing) : base(spacing) { }
-}
+public class UIScrollableVerticalLayout { }
 
 public enum UITextAlignMode { Left, Center, Right }
 public enum UITextVerticalAlignMode { Top, Center, Bottom, Baseline }

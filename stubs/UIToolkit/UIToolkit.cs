@@ -68,11 +68,11 @@ public class UIToolkit : MonoBehaviour
 			}
 			else if (touched.TryGetValue(touch.fingerId, out sprite))
 			{
-				if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+				if (touch.phase == TouchPhase.Ended)
 				{
 					touched.Remove(touch.fingerId);
 					sprite.highlighted = false;
-					sprite.TouchEnded(touch.phase == TouchPhase.Ended && !sprite.hidden && sprite.Holds(point, sprite.highlightedTouchOffsets));
+					sprite.TouchEnded(!sprite.hidden && sprite.Holds(point, sprite.highlightedTouchOffsets));
 				}
 				else sprite.TouchMoved(point);
 			}

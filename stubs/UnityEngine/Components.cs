@@ -34,7 +34,7 @@ namespace UnityEngine
 	}
 
 	[Flags]
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64 }
+	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionZ = 8, FreezeRotationY = 32 }
 
 	public class Rigidbody : Component
 	{
@@ -45,8 +45,8 @@ namespace UnityEngine
 		public void AddTorque(Vector3 torque) { }
 	}
 
-	public enum JointDriveMode { None, Position, Velocity, PositionAndVelocity }
-	public enum ConfigurableJointMotion { Locked, Limited, Free }
+	public enum JointDriveMode { None }
+	public enum ConfigurableJointMotion { Free, Locked }
 
 	public struct JointDrive
 	{
@@ -57,7 +57,7 @@ namespace UnityEngine
 
 	public struct SoftJointLimit
 	{
-		public float limit, spring, damper;
+		public float spring, damper;
 		public override string ToString() { return string.Format("(spring {0}, damper {1})", spring, damper); }
 	}
 
@@ -67,7 +67,7 @@ namespace UnityEngine
 		public JointDrive angularXDrive;
 		public Vector3 targetAngularVelocity;
 		public SoftJointLimit linearLimit, angularZLimit;
-		public ConfigurableJointMotion angularXMotion = ConfigurableJointMotion.Free;
+		public ConfigurableJointMotion angularXMotion;
 	}
 
 	public class Collider : Component { }

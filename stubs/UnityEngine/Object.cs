@@ -105,8 +105,6 @@ namespace UnityEngine
 			Host.Register(this);
 		}
 
-		public GameObject() : this("New Game Object") { }
-
 		public Transform transform { get { return ownTransform; } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -175,7 +173,7 @@ namespace UnityEngine
 		public Transform transform { get { return owner.transform; } }
 		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Renderer renderer { get { return owner.renderer; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
+		public string tag { get { return owner.tag; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
 	}
@@ -229,7 +227,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
 		public Vector3 TransformPoint(Vector3 p)
