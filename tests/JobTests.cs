@@ -117,6 +117,9 @@ public class JobTests
 			play.Do("hold trackSTIFFNESS.png 0.5 0.2 2");
 			Assert.Contains("text \"54%\"", play.Screen());
 			Assert.Contains("linearLimit = (spring 3000, damper 37)", play.Do("inspect \"susp front\""));
+			GameObject.Find("susp front").GetComponent<ConfigurableJoint>().linearLimit = new SoftJointLimit();
+			play.Do("tap drop.png", "wait 0.1");
+			Assert.Contains("linearLimit = (spring 3000, damper 37)", play.Do("inspect \"susp front\""));
 			play.Do("tap continue.png", "wait 1.1");
 			Assert.Equal("3000,37,1800,37", PlayerPrefs.GetString("Tuning1"));
 			Assert.Equal(2, Application.loadedLevel);
