@@ -65,11 +65,9 @@ namespace UnityEngine
 
 		static void Unload()
 		{
-			foreach (GameObject go in sceneObjects.ToArray())
-			{
-				if (go.activeInHierarchy) Disable(go);
-			}
-			foreach (GameObject go in sceneObjects.ToArray()) Kill(go);
+			GameObject[] roots = sceneObjects.FindAll(go => go.transform.parent == null).ToArray();
+			foreach (GameObject go in roots) if (go.active) Disable(go);
+			foreach (GameObject go in roots) Kill(go);
 			sceneObjects.Clear();
 			coroutines.Clear();
 			toDestroy.Clear();
