@@ -139,7 +139,7 @@ public enum UISliderLayout { Horizontal, Vertical, lrtd, lrbt }
 // from the bottom, horizontal ones from the left.
 public class UISlider : UITouchableSprite
 {
-	public readonly UISliderLayout layout;
+	readonly UISliderLayout layout;
 	public readonly UISprite knob;
 	public bool reverseTween;
 	float current;

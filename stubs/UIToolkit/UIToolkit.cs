@@ -235,13 +235,11 @@ public class UIObject
 public class UISprite : UIObject
 {
 	public const float PlaceholderSize = 20;
-	public readonly UIToolkit manager;
-	public readonly string normalImage;
+	protected readonly string normalImage;
 	float baseWidth = PlaceholderSize, baseHeight = PlaceholderSize;
 
 	public UISprite(UIToolkit manager, string image)
 	{
-		this.manager = manager;
 		normalImage = image;
 		manager.sprites.Add(this);
 	}
