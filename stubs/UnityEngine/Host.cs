@@ -203,7 +203,6 @@ namespace UnityEngine
 			}
 			go.destroyed = true;
 			sceneObjects.Remove(go);
-			coroutines.RemoveAll(c => c.owner.gameObject == null);
 		}
 
 		internal static GameObject Find(string name)
