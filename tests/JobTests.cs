@@ -62,6 +62,8 @@ public class JobTests
 			Assert.True(GameManager.soundIsOff);
 			Assert.True(AudioListener.pause);
 			Assert.Contains("sprite begin.png", play.Do("tap back.png", "wait 1.1", "screen"));
+			play.Race().Do("key escape", "wait 1.1", "tap options.png", "wait 1.1", "tap soundon.png", "tap soundoff.png");
+			Assert.Equal(1, AudioListener.volume);
 		}
 	}
 
@@ -186,6 +188,8 @@ public class JobTests
 			string resumed = play.Do("tap back.png", "screen");
 			Assert.Equal(1, Time.timeScale);
 			Assert.Contains("sprite resetHazard.png", resumed);
+			play.Do("tap menuButton.png", "tap restart.png", "wait 1.1");
+			Assert.Contains("(sound: beep)", play.Do("tap Start.png", "wait 4.1"));
 		}
 	}
 

@@ -126,7 +126,7 @@ namespace UnityEngine
 	{
 		public float volume = 1;
 		public AudioClip clip;
-		public void Play() { if (clip != null && !AudioListener.pause) Host.Log("(sound: " + clip.name + ")"); }
+		public void Play() { if (clip != null && !AudioListener.pause && AudioListener.volume > 0) Host.Log("(sound: " + clip.name + ")"); }
 	}
 
 	public static class AudioListener

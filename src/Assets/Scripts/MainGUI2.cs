@@ -1346,6 +1346,7 @@ public class MainGUI2 : MonoBehaviour {
         GameManager.soundIsOff = selected;
         
         AudioListener.pause = selected;
+        AudioListener.volume = selected ? 0.0f : 1.0f;
     }
 
     void OnRegionPressed( UIToggleButton sender, bool selected )

@@ -1120,6 +1120,7 @@ public class GameplayGUI2 : MonoBehaviour {
                 timeText.text = "0:00.000";
                 progressBar.hidden = true;
                 Time.timeScale = 1;
+                AudioListener.pause = false;
                 guiCamera.gameObject.SetActive(true);
                 goldMedal.SetActive(true);
                 goldMedal.transform.position = guiCamera.ScreenToWorldPoint(
