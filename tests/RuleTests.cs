@@ -66,6 +66,10 @@ public class RuleTests
 			TuningValues before = SaveManager.GetTuning(2);
 			Assert.Equal(new[] { 3000f, 50, 2500, 40 }, new[] { before.frontStiffness, before.frontDampening, before.rearStiffness, before.rearDampening });
 			Assert.Equal(1800, SaveManager.GetTuning(3).frontStiffness);
+			SaveManager.SetTuning(5, 3000, 50, 2500, 40);
+			SaveManager.ResetPlayerPrefs();
+			Assert.Equal(1800, SaveManager.GetTuning(2).frontStiffness);
+			Assert.Equal(1800, SaveManager.GetTuning(5).frontStiffness);
 		}
 	}
 
@@ -88,7 +92,7 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void ACloudTimeReplacesOnlyAWorseLocalOne()
+	public void ACloudTimeReplacesOnlyAWorseOrMissingLocalOne()
 	{
 		using (Play play = new Play())
 		{
@@ -104,7 +108,7 @@ public class RuleTests
 			Assert.Equal("0:35.250", SaveManager.GetTimeString(1));
 			Assert.Equal(35.25f, SaveManager.GetTime(1));
 			Assert.Equal("0:30.000", SaveManager.GetTimeString(2));
-			Assert.Equal(-1, SaveManager.GetTime(3));
+			Assert.Equal(35.25f, SaveManager.GetTime(3));
 		}
 	}
 

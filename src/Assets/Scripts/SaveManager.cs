@@ -3,7 +3,7 @@ using System;
 
 public static class SaveManager {
 	public static void ResetPlayerPrefs(){
-		for(int i = 0; i < LevelManager.NumberOfLevels; i++){
+		for(int i = 1; i <= LevelManager.NumberOfLevels; i++){
 			PlayerPrefs.SetString(string.Format("Tuning{0}", i), string.Empty);
 			string recordTimeString = string.Format("RecordTime{0}", i);
 			PlayerPrefs.SetInt(recordTimeString, 0);
@@ -13,7 +13,7 @@ public static class SaveManager {
 	}
 
 	public static TuningValues GetTuning(int tuningIndex){
-		if(PlayerPrefs.HasKey(string.Format("Tuning{0}", tuningIndex))){
+		if(PlayerPrefs.GetString(string.Format("Tuning{0}", tuningIndex)).Length > 0){
 			string saveTuningString = string.Format("Tuning{0}", tuningIndex);
 			string tuningSaveString = PlayerPrefs.GetString(saveTuningString);
 			
@@ -28,7 +28,7 @@ public static class SaveManager {
 			tuning.rearDampening = float.Parse(values[3]);
 			
 			return tuning;			
-		}else if(PlayerPrefs.HasKey(string.Format("Tuning{0}", tuningIndex - 1))){
+		}else if(PlayerPrefs.GetString(string.Format("Tuning{0}", tuningIndex - 1)).Length > 0){
 			string saveTuningString = string.Format("Tuning{0}", tuningIndex - 1);
 			string tuningSaveString = PlayerPrefs.GetString(saveTuningString);
 			
@@ -71,7 +71,7 @@ public static class SaveManager {
 				if(responseData != null){
 					float newTime = float.Parse (responseData);
 					float currentTime = GetTime(levelIndex);
-					if(newTime < currentTime && currentTime > 0){
+					if(newTime < currentTime || currentTime <= 0){
 						SetTime(levelIndex, newTime);
 						SetTimeString(levelIndex, Utilities.CalcTimeString(newTime));
 					}
