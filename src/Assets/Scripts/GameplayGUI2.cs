@@ -442,27 +442,27 @@ public class GameplayGUI2 : MonoBehaviour {
         int timeEdgeOffset = (int)((padding * 10) / scaleFactor);
 
         // Parse the times from the XML
-        TextAsset xmlFile1 = Resources.Load("LevelsTimes", typeof(TextAsset)) as TextAsset;
-        string xmlContents1 = xmlFile1.text;
-        TinyXmlReader xmlr1 = new TinyXmlReader(xmlContents1);
+        TextAsset xmlFile = Resources.Load("LevelsTimes", typeof(TextAsset)) as TextAsset;
+        string xmlContents = xmlFile.text;
+        TinyXmlReader xmlReader = new TinyXmlReader(xmlContents);
         string levelLookup = "Level" + LevelManager.LevelToLoad;
-        while (xmlr1.Read())
+        while (xmlReader.Read())
         {
-            if (xmlr1.tagName == levelLookup && xmlr1.isOpeningTag)
+            if (xmlReader.tagName == levelLookup && xmlReader.isOpeningTag)
             {
-                while (xmlr1.Read(levelLookup))
+                while (xmlReader.Read(levelLookup))
                 {
-                    if (xmlr1.isOpeningTag && xmlr1.tagName == "Gold")
+                    if (xmlReader.isOpeningTag && xmlReader.tagName == "Gold")
                     {
-                        GameManager.goldTime = int.Parse(xmlr1.content);
+                        GameManager.goldTime = int.Parse(xmlReader.content);
                     }
-                    else if (xmlr1.isOpeningTag && xmlr1.tagName == "Silver")
+                    else if (xmlReader.isOpeningTag && xmlReader.tagName == "Silver")
                     {
-                        GameManager.silverTime = int.Parse(xmlr1.content);
+                        GameManager.silverTime = int.Parse(xmlReader.content);
                     }
-                    else if (xmlr1.isOpeningTag && xmlr1.tagName == "Bronze")
+                    else if (xmlReader.isOpeningTag && xmlReader.tagName == "Bronze")
                     {
-                        GameManager.bronzeTime = int.Parse(xmlr1.content);
+                        GameManager.bronzeTime = int.Parse(xmlReader.content);
                     }
                 }
             }
@@ -470,9 +470,9 @@ public class GameplayGUI2 : MonoBehaviour {
 		
         // GOLD
         float timeStringSize = 0.75f;
-        System.TimeSpan gold = System.TimeSpan.FromSeconds(GameManager.goldTime);
-        string gString = string.Format("{0:D1}:{1:D2}", gold.Minutes, gold.Seconds);
-        goldTime = textFont.addTextInstance(gString, 0, 0);
+        System.TimeSpan medalTime = System.TimeSpan.FromSeconds(GameManager.goldTime);
+        string medalTimeString = string.Format("{0:D1}:{1:D2}", medalTime.Minutes, medalTime.Seconds);
+        goldTime = textFont.addTextInstance(medalTimeString, 0, 0);
         goldTime.textScale = scaleFactor * timeStringSize;
         goldTime.pixelsFromBottom(medalEdgeOffset, -timeEdgeOffset);
 
@@ -484,9 +484,9 @@ public class GameplayGUI2 : MonoBehaviour {
         goldMedal.transform.rotation = Quaternion.Euler(0, 0, 90);
 
         // SILVER
-        gold = System.TimeSpan.FromSeconds(GameManager.silverTime);
-        gString = string.Format("{0:D1}:{1:D2}", gold.Minutes, gold.Seconds);
-        silverTime = textFont.addTextInstance(gString, 0, 0);
+        medalTime = System.TimeSpan.FromSeconds(GameManager.silverTime);
+        medalTimeString = string.Format("{0:D1}:{1:D2}", medalTime.Minutes, medalTime.Seconds);
+        silverTime = textFont.addTextInstance(medalTimeString, 0, 0);
         silverTime.textScale = scaleFactor * timeStringSize;
         silverTime.pixelsFromBottom(medalEdgeOffset, 0);
         // medal
@@ -498,9 +498,9 @@ public class GameplayGUI2 : MonoBehaviour {
         silverMedal.transform.rotation = Quaternion.Euler(0, 0, 90);
 
         // BRONZE
-        gold = System.TimeSpan.FromSeconds(GameManager.bronzeTime);
-        gString = string.Format("{0:D1}:{1:D2}", gold.Minutes, gold.Seconds);
-        bronzeTime = textFont.addTextInstance(gString, 0, 0);
+        medalTime = System.TimeSpan.FromSeconds(GameManager.bronzeTime);
+        medalTimeString = string.Format("{0:D1}:{1:D2}", medalTime.Minutes, medalTime.Seconds);
+        bronzeTime = textFont.addTextInstance(medalTimeString, 0, 0);
         bronzeTime.textScale = scaleFactor * timeStringSize;
         bronzeTime.pixelsFromBottom(medalEdgeOffset, (int)(timeEdgeOffset));
 
@@ -1069,43 +1069,43 @@ public class GameplayGUI2 : MonoBehaviour {
             case GameplayState.Begin:
                 musicSource.volume = 0;
 
-                TextAsset xmlFile1 = Resources.Load("LevelsTimes", typeof(TextAsset)) as TextAsset;
-                string xmlContents1 = xmlFile1.text;
-                TinyXmlReader xmlr1 = new TinyXmlReader(xmlContents1);
+                TextAsset xmlFile = Resources.Load("LevelsTimes", typeof(TextAsset)) as TextAsset;
+                string xmlContents = xmlFile.text;
+                TinyXmlReader xmlReader = new TinyXmlReader(xmlContents);
                 string levelLookup = "Level" + LevelManager.LevelToLoad;
-                while (xmlr1.Read())
+                while (xmlReader.Read())
                 {
-                    if (xmlr1.tagName == levelLookup && xmlr1.isOpeningTag)
+                    if (xmlReader.tagName == levelLookup && xmlReader.isOpeningTag)
                     {
-                        while (xmlr1.Read(levelLookup))
+                        while (xmlReader.Read(levelLookup))
                         {
-                            if (xmlr1.isOpeningTag && xmlr1.tagName == "Gold")
+                            if (xmlReader.isOpeningTag && xmlReader.tagName == "Gold")
                             {
-                                GameManager.goldTime = int.Parse(xmlr1.content);
+                                GameManager.goldTime = int.Parse(xmlReader.content);
                             }
-                            else if (xmlr1.isOpeningTag && xmlr1.tagName == "Silver")
+                            else if (xmlReader.isOpeningTag && xmlReader.tagName == "Silver")
                             {
-                                GameManager.silverTime = int.Parse(xmlr1.content);
+                                GameManager.silverTime = int.Parse(xmlReader.content);
                             }
-                            else if (xmlr1.isOpeningTag && xmlr1.tagName == "Bronze")
+                            else if (xmlReader.isOpeningTag && xmlReader.tagName == "Bronze")
                             {
-                                GameManager.bronzeTime = int.Parse(xmlr1.content);
+                                GameManager.bronzeTime = int.Parse(xmlReader.content);
                             }
                         }
                     }
                 }
 
-                System.TimeSpan gold = System.TimeSpan.FromSeconds(GameManager.goldTime);
-                string gString = string.Format("{0:D1}:{1:D2}", gold.Minutes, gold.Seconds);
-                goldTime.text = gString;
+                System.TimeSpan medalTime = System.TimeSpan.FromSeconds(GameManager.goldTime);
+                string medalTimeString = string.Format("{0:D1}:{1:D2}", medalTime.Minutes, medalTime.Seconds);
+                goldTime.text = medalTimeString;
 
-                gold = System.TimeSpan.FromSeconds(GameManager.silverTime);
-                gString = string.Format("{0:D1}:{1:D2}", gold.Minutes, gold.Seconds);
-                silverTime.text = gString;
+                medalTime = System.TimeSpan.FromSeconds(GameManager.silverTime);
+                medalTimeString = string.Format("{0:D1}:{1:D2}", medalTime.Minutes, medalTime.Seconds);
+                silverTime.text = medalTimeString;
 
-                gold = System.TimeSpan.FromSeconds(GameManager.bronzeTime);
-                gString = string.Format("{0:D1}:{1:D2}", gold.Minutes, gold.Seconds);
-                bronzeTime.text = gString;
+                medalTime = System.TimeSpan.FromSeconds(GameManager.bronzeTime);
+                medalTimeString = string.Format("{0:D1}:{1:D2}", medalTime.Minutes, medalTime.Seconds);
+                bronzeTime.text = medalTimeString;
 
                 vehicle.rigidbody.constraints = RigidbodyConstraints.FreezePositionZ;
                 vehicle.GetComponent<PlayerCar1>().SetTuning();
