@@ -17,11 +17,11 @@ public class Swing_Arm_Parts : MonoBehaviour {
 		
 		// Update is called once per frame
 		void Update () {		
-			float hypotenuse1 = transform.localPosition.y - suspension.localPosition.y;
+			float heightDifference = transform.localPosition.y - suspension.localPosition.y;
 			
-			float arc1 = 57.29578f * Mathf.Atan2(hypotenuse1, 1);
+			float angle = Mathf.Rad2Deg * Mathf.Atan2(heightDifference, 1);
 			
-			transform.localRotation = Quaternion.Euler(new Vector3(0, 0, - arc1));
+			transform.localRotation = Quaternion.Euler(new Vector3(0, 0, - angle));
 			
 			shockBottom.localPosition = new Vector3(shockBottom.localPosition.x, suspension.localPosition.y, shockBottom.localPosition.z);
 			
