@@ -39,7 +39,7 @@ public class PlayerCar1 : MonoBehaviour
 	private List<int> wheelsInContact = new List<int>();
 	
 	private float inputThrottle = 0;
-	private float inputThrottle1 = 0;
+	private float currentThrottle = 0;
 	private float maxTorque = 0;
 	
 	private Vector3 carPos;
@@ -196,7 +196,7 @@ public class PlayerCar1 : MonoBehaviour
 		
 		carPos = transform.position;
 		
-		if (inputThrottle1 < previousThrottle)
+		if (currentThrottle < previousThrottle)
 		{
 			torqueModifier = 0;
 		}
@@ -207,19 +207,19 @@ public class PlayerCar1 : MonoBehaviour
 		
 		if (!isFinished && !paused)
 		{
-			if (inputThrottle1 > 0 && EngineRPM < MaxEngineRPM + 500) 
+			if (currentThrottle > 0 && EngineRPM < MaxEngineRPM + 500) 
 			{
-				inputThrottle = -(inputThrottle1 * 200);
+				inputThrottle = -(currentThrottle * 200);
 				maxTorque = EngineTorque * torqueModifier;
 				
 				isThrottleDown = true;
 			} 
-			else if (inputThrottle1 < 0 || winchBrake) 
+			else if (currentThrottle < 0 || winchBrake) 
 			{
 				isThrottleDown = false;
 				
 				inputThrottle = 0;
-				maxTorque = -(inputThrottle1 * BrakeStrength * 20);
+				maxTorque = -(currentThrottle * BrakeStrength * 20);
 			}
 			else
 			{
@@ -248,9 +248,9 @@ public class PlayerCar1 : MonoBehaviour
 			maxTorque = EngineTorque;
 		}
 		
-		previousThrottle = inputThrottle1;
+		previousThrottle = currentThrottle;
 		
-		inputThrottle1 = 0;
+		currentThrottle = 0;
 		
 		EngineStatus eStatus;
 		
@@ -644,7 +644,7 @@ public class PlayerCar1 : MonoBehaviour
 	
 	void Throttle(float value)
 	{
-		inputThrottle1 = throttleResponseCurve.Evaluate(value);
+		currentThrottle = throttleResponseCurve.Evaluate(value);
 	}
 	
 	void Reverse()
