@@ -557,7 +557,7 @@ public class GameplayGUI2 : MonoBehaviour {
             {
                 if (!menuBox.hidden)
                 {
-                    Application.LoadLevel(1);
+                    Application.LoadLevel((int)Level.MainMenu);
                     Time.timeScale = 1;
                 }
                 else
@@ -567,7 +567,7 @@ public class GameplayGUI2 : MonoBehaviour {
             }
             else
             {
-                Application.LoadLevel(1);
+                Application.LoadLevel((int)Level.MainMenu);
                 Time.timeScale = 1;
             }
             
@@ -849,7 +849,7 @@ public class GameplayGUI2 : MonoBehaviour {
     {
         Time.timeScale = 1;
         GameManager.tuningFromGameplay = true;
-        Application.LoadLevel(1);
+        Application.LoadLevel((int)Level.MainMenu);
     }
 	
 	private void OnReversePressed(UIButton sender)
@@ -986,7 +986,7 @@ public class GameplayGUI2 : MonoBehaviour {
 	{
         PlayerPrefs.Save();
         Time.timeScale = 1;
-        Application.LoadLevel(1);
+        Application.LoadLevel((int)Level.MainMenu);
     }
 	
     private void OnNextTrackTouched(UIButton sender) 

@@ -20,7 +20,7 @@ public class Splash : MonoBehaviour {
 		}
 		SwarmLoginManager.addLoginListener((status) => {
 			if(status == LoginResultSucceeded){	
-				Application.LoadLevel(1);							
+				Application.LoadLevel((int)Level.MainMenu);							
 			}else if(status == LoginResultRequest){
 				Debug.Log("login started!");
 			}else if(status == LoginResultUserCanceled){
@@ -35,6 +35,6 @@ public class Splash : MonoBehaviour {
 	
 	IEnumerator LoadMenu(){
 		yield return new WaitForSeconds(3);
-		Application.LoadLevel(1);
+		Application.LoadLevel((int)Level.MainMenu);
 	}
 }
