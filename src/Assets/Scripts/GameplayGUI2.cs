@@ -396,7 +396,7 @@ public class GameplayGUI2 : MonoBehaviour {
                     throttle.pixelsFromLeft(-(int)(throttle.height / padding * 3), padding);
                     speedometer.pixelsFromBottomRight((int)(padding / scaleFactor / 2), (int)(padding / scaleFactor / 2));
                     reverse.parentUIObject = brake;
-                    reverse.pixelsFromBottom(-(int)(padding * 2));
+                    reverse.pixelsFromBottom(-padding * 2);
                 }
                 else
                 {
@@ -404,7 +404,7 @@ public class GameplayGUI2 : MonoBehaviour {
                     throttle.pixelsFromRight(-(int)(throttle.height / padding * 3), padding);
                     speedometer.pixelsFromBottomLeft((int)(padding / scaleFactor / 2), (int)(padding / scaleFactor / 2));
                     reverse.parentUIObject = brake;
-                    reverse.pixelsFromBottom(-(int)(padding * 2));
+                    reverse.pixelsFromBottom(-padding * 2);
                 }
                 break;
         }
@@ -502,7 +502,7 @@ public class GameplayGUI2 : MonoBehaviour {
         medalTimeString = string.Format("{0:D1}:{1:D2}", medalTime.Minutes, medalTime.Seconds);
         bronzeTime = textFont.addTextInstance(medalTimeString, 0, 0);
         bronzeTime.textScale = scaleFactor * timeStringSize;
-        bronzeTime.pixelsFromBottom(medalEdgeOffset, (int)(timeEdgeOffset));
+        bronzeTime.pixelsFromBottom(medalEdgeOffset, timeEdgeOffset);
 
   
         bronzeMedal = Instantiate(medal,

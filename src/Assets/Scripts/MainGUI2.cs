@@ -172,22 +172,20 @@ public class MainGUI2 : MonoBehaviour {
         pedestal.SetActive(false);
         secondCamera.enabled = false;
 
-        float screenRatio = Screen.width;
-
 
         //ANCHORS BACKGROUND
 
-        if(screenRatio/bg.pixelInset.width > (float) Screen.height/ bg.pixelInset.height )
+        if(Screen.width/bg.pixelInset.width > Screen.height/ bg.pixelInset.height )
         {
-            bg.pixelInset = new Rect(bg.pixelInset.x, bg.pixelInset.y, (float) Screen.width, (float) (bg.pixelInset.height*Screen.width)/bg.pixelInset.width);
+            bg.pixelInset = new Rect(bg.pixelInset.x, bg.pixelInset.y, Screen.width, bg.pixelInset.height*Screen.width/bg.pixelInset.width);
         }
-        else if(((float)Screen.width/bg.pixelInset.width < (float)Screen.height/bg.pixelInset.height))
+        else if((Screen.width/bg.pixelInset.width < Screen.height/bg.pixelInset.height))
         {
-            bg.pixelInset = new Rect(bg.pixelInset.x, bg.pixelInset.y,(float)(bg.pixelInset.width*Screen.height)/bg.pixelInset.height, Screen.height);
+            bg.pixelInset = new Rect(bg.pixelInset.x, bg.pixelInset.y,bg.pixelInset.width*Screen.height/bg.pixelInset.height, Screen.height);
         }
         else
         {
-            bg.pixelInset = new Rect(bg.pixelInset.x, bg.pixelInset.y, (float)Screen.width, (float)Screen.height);
+            bg.pixelInset = new Rect(bg.pixelInset.x, bg.pixelInset.y, Screen.width, Screen.height);
         }
         bg.pixelInset = new Rect(-bg.pixelInset.width / 2.0f, -bg.pixelInset.height / 2.0f, bg.pixelInset.width, bg.pixelInset.height);
      
@@ -225,7 +223,7 @@ public class MainGUI2 : MonoBehaviour {
         scaleFactor = UI.scaleFactor/2.0f;
         scaleFactorVector3 = new Vector3(scaleFactor,scaleFactor,1);
 
-        padding = (int) ( (float) padding * scaleFactor );
+        padding = (int) ( padding * scaleFactor );
          
 
         text = new UIText(textToolkit, "bitstream", "bitstream.png");
@@ -276,7 +274,7 @@ public class MainGUI2 : MonoBehaviour {
 
             handbookText = textHandbook.addTextInstance( "xxxx" );
             handbookText.parentUIObject = handbookPage;
-            handbookText.pixelsFromTopLeft((int)( (float)padding*3/scaleFactor ), (int)( (float)padding*7/scaleFactor ) );
+            handbookText.pixelsFromTopLeft((int)( padding*3/scaleFactor ), (int)( padding*7/scaleFactor ) );
             handbookText.textScale = scaleFactor*0.55f;
             handbookText.zIndex = -5;
             handbookText.hidden = true;
@@ -292,7 +290,7 @@ public class MainGUI2 : MonoBehaviour {
 
             handbookText = textHandbook.addTextInstance( "xxxx" );
             handbookText.parentUIObject = handbookPage;
-            handbookText.pixelsFromTopLeft((int)( (float)padding*3/scaleFactor ), (int)( (float)padding*4.5f/scaleFactor ) );
+            handbookText.pixelsFromTopLeft((int)( padding*3/scaleFactor ), (int)( padding*4.5f/scaleFactor ) );
             handbookText.textScale = scaleFactor*0.4f;
             handbookText.zIndex = -5;
             handbookText.hidden = true;
@@ -323,12 +321,12 @@ public class MainGUI2 : MonoBehaviour {
         //(get over uiWidth > Screen.width)
         foreach(UITouchableSprite v in mainUIButtons)
         {
-            uiWidth += (int)(v.width + (int)(padding/2));
+            uiWidth += (int)(v.width + padding/2);
         }
 
 
         mainLayout.matchSizeToContentSize();
-        mainLayout.pixelsFromBottom( (int)( (float)padding / scaleFactor ), -(int)( 1 / scaleFactor ) );
+        mainLayout.pixelsFromBottom( (int)( padding / scaleFactor ), -(int)( 1 / scaleFactor ) );
 
         #endregion
 
@@ -463,14 +461,14 @@ public class MainGUI2 : MonoBehaviour {
         //(get over uiWidth > Screen.width)
         foreach(UITouchableSprite v in levelSelectUI)
         {
-            uiWidth += (int)(v.width + (int)(padding/2));
+            uiWidth += (int)(v.width + padding/2);
         }
 
         levelLayout.matchSizeToContentSize();
-        levelLayout.pixelsFromBottom( (int)( (float)padding / scaleFactor ), -(int)( 1 / scaleFactor ) );
+        levelLayout.pixelsFromBottom( (int)( padding / scaleFactor ), -(int)( 1 / scaleFactor ) );
         
         #region Level Icons Layout
-        levelSelectLayout = new UIHorizontalLayout( (int)((float)padding/scaleFactor) );
+        levelSelectLayout = new UIHorizontalLayout( (int)(padding/scaleFactor) );
 
         string[] levelButtonsTextures = new[] {"levelButtonUp.png", "levelButton.png"};
         float tmp = 0.9f;
@@ -619,7 +617,7 @@ public class MainGUI2 : MonoBehaviour {
             uiWidth += (int)(v.width + (int)(padding / scaleFactor));
         }
 
-        levelSelectLayout.pixelsFromCenter( -(int)( (float)padding * 2 / scaleFactor ), 0 );
+        levelSelectLayout.pixelsFromCenter( -(int)( padding * 2 / scaleFactor ), 0 );
 
 
 
@@ -637,7 +635,7 @@ public class MainGUI2 : MonoBehaviour {
         bestTime.verticalAlignMode = UITextVerticalAlignMode.Bottom;
         bestTime.parentUIObject = levelLayout;
         bestTime.textScale = scaleFactor;
-        bestTime.pixelsFromTop( -(int)( (float)padding / scaleFactor * 3.0f ) );
+        bestTime.pixelsFromTop( -(int)( padding / scaleFactor * 3.0f ) );
         bestTime.text = "Best Time: " + SaveManager.GetTimeString(LevelManager.LevelToLoad);
         #endregion
 
@@ -696,11 +694,11 @@ public class MainGUI2 : MonoBehaviour {
         dampeningLayout.hidden = true;
         dampeningLayout.matchSizeToContentSize();
         dampeningLayout.parentUIObject = stiffnessLayout;
-        dampeningLayout.pixelsFromBottom( -(int)( (float)padding / scaleFactor * 2.5f ), 0 );
+        dampeningLayout.pixelsFromBottom( -(int)( padding / scaleFactor * 2.5f ), 0 );
 
-        int uiXOffsetFromLeft = -(int)((float)padding * 6 / scaleFactor);
-        int uiXOffsetFromRight = -(int)((float)padding * 6 / scaleFactor);
-        int uiYOffset = (int)((float)padding * 0.25f / scaleFactor);
+        int uiXOffsetFromLeft = -(int)(padding * 6 / scaleFactor);
+        int uiXOffsetFromRight = -(int)(padding * 6 / scaleFactor);
+        int uiYOffset = (int)(padding * 0.25f / scaleFactor);
         float textScale = scaleFactor * 0.75f;
 
 
@@ -778,7 +776,7 @@ public class MainGUI2 : MonoBehaviour {
         }
 
         vehicleLayout.matchSizeToContentSize();
-        vehicleLayout.pixelsFromBottom( (int)( (float)padding / scaleFactor ), -(int)( 1 / scaleFactor ) );
+        vehicleLayout.pixelsFromBottom( (int)( padding / scaleFactor ), -(int)( 1 / scaleFactor ) );
         
         
         //vehicle skin buttons
@@ -1668,23 +1666,23 @@ public class MainGUI2 : MonoBehaviour {
             case ControlLayout.SameSide:
                 if (GameManager.handedness == Handedness.Left)
                 {
-                    brake.pixelsFromLeft( -(int)( (float)padding / scaleFactor * 2.0f ), (int)( (float)padding / scaleFactor * 0.5f ) );
-                    throttle.pixelsFromLeft( -(int)( (float)padding / scaleFactor * 2.0f ), (int)( (float)padding / scaleFactor * 4.0f ) );
+                    brake.pixelsFromLeft( -(int)( padding / scaleFactor * 2.0f ), (int)( padding / scaleFactor * 0.5f ) );
+                    throttle.pixelsFromLeft( -(int)( padding / scaleFactor * 2.0f ), (int)( padding / scaleFactor * 4.0f ) );
                     throttle.normalTouchOffsets = new UIEdgeOffsets(20,7,5,30);
-                    speedometer.pixelsFromBottomRight( (int)( (float)padding / scaleFactor / 2.0f ), (int)( (float)padding / scaleFactor / 2.0f ) );
+                    speedometer.pixelsFromBottomRight( (int)( padding / scaleFactor / 2.0f ), (int)( padding / scaleFactor / 2.0f ) );
 
                     reverse.parentUIObject = brake;
-                    reverse.pixelsFromBottom( -(int)( (float)padding / scaleFactor * 3.0f ) );
+                    reverse.pixelsFromBottom( -(int)( padding / scaleFactor * 3.0f ) );
                 }
                 else
                 {
-                    brake.pixelsFromRight( -(int)( (float)padding / scaleFactor * 2.0f ), (int)( (float)padding / scaleFactor * 0.5f ) );
-                    throttle.pixelsFromRight( -(int)( (float)padding / scaleFactor * 2.0f ), (int)( (float)padding / scaleFactor * 4.0f ) );
+                    brake.pixelsFromRight( -(int)( padding / scaleFactor * 2.0f ), (int)( padding / scaleFactor * 0.5f ) );
+                    throttle.pixelsFromRight( -(int)( padding / scaleFactor * 2.0f ), (int)( padding / scaleFactor * 4.0f ) );
                     throttle.normalTouchOffsets = new UIEdgeOffsets(20,30,5,7);
-                    speedometer.pixelsFromBottomLeft( (int)( (float)padding / scaleFactor / 2.0f ), (int)( (float)padding / scaleFactor / 2.0f ) );
+                    speedometer.pixelsFromBottomLeft( (int)( padding / scaleFactor / 2.0f ), (int)( padding / scaleFactor / 2.0f ) );
 
                     reverse.parentUIObject = brake;
-                    reverse.pixelsFromBottom( -(int)( (float)padding / scaleFactor * 3.0f ) );
+                    reverse.pixelsFromBottom( -(int)( padding / scaleFactor * 3.0f ) );
                 }
                 break;
             
@@ -1696,16 +1694,16 @@ public class MainGUI2 : MonoBehaviour {
                         brake.pixelsFromRight( -padding*5, padding );
                         throttle.pixelsFromLeft( -padding*5, padding );
                         reverse.parentUIObject = brake;
-                        reverse.pixelsFromBottom( -(int)( (float)padding / scaleFactor * 5.0f ) );
+                        reverse.pixelsFromBottom( -(int)( padding / scaleFactor * 5.0f ) );
                     }
                     else
                     {
                         brake.pixelsFromRight( -padding*2, padding );
                         throttle.pixelsFromLeft( -padding*2, padding );
                         reverse.parentUIObject = brake;
-                        reverse.pixelsFromBottom( -(int)( (float)padding / scaleFactor * 3.0f ) );
+                        reverse.pixelsFromBottom( -(int)( padding / scaleFactor * 3.0f ) );
                     }
-                    speedometer.pixelsFromBottomLeft( (int)( (float)padding / scaleFactor / 2.0f ), (int)( (float)padding / scaleFactor / 2.0f ) );
+                    speedometer.pixelsFromBottomLeft( (int)( padding / scaleFactor / 2.0f ), (int)( padding / scaleFactor / 2.0f ) );
                 }
                 else
                 {
@@ -1714,16 +1712,16 @@ public class MainGUI2 : MonoBehaviour {
                         brake.pixelsFromLeft( -padding*5, padding );
                         throttle.pixelsFromRight( -padding*5, padding );
                         reverse.parentUIObject = brake;
-                        reverse.pixelsFromBottom( -(int)( (float)padding / scaleFactor * 5.0f ) );
+                        reverse.pixelsFromBottom( -(int)( padding / scaleFactor * 5.0f ) );
                     }
                     else
                     {
                         brake.pixelsFromLeft( -padding*2, padding );
                         throttle.pixelsFromRight( -padding*2, padding );
                         reverse.parentUIObject = brake;
-                        reverse.pixelsFromBottom( -(int)( (float)padding / scaleFactor * 3.0f ) );
+                        reverse.pixelsFromBottom( -(int)( padding / scaleFactor * 3.0f ) );
                     }
-                    speedometer.pixelsFromBottomRight( (int)( (float)padding / scaleFactor / 2.0f ), (int)( (float)padding / scaleFactor / 2.0f ) );
+                    speedometer.pixelsFromBottomRight( (int)( padding / scaleFactor / 2.0f ), (int)( padding / scaleFactor / 2.0f ) );
                 }
                 break;
 
@@ -1732,7 +1730,7 @@ public class MainGUI2 : MonoBehaviour {
                 {
                     brake.pixelsFromLeft( (int)( brake.height / padding * 2.0f ), padding );
                     throttle.pixelsFromLeft( -(int)( throttle.height / padding * 3.0f ), padding );
-                    speedometer.pixelsFromBottomRight( (int)( (float)padding / scaleFactor / 2.0f ), (int)( (float)padding / scaleFactor / 2.0f ) );
+                    speedometer.pixelsFromBottomRight( (int)( padding / scaleFactor / 2.0f ), (int)( padding / scaleFactor / 2.0f ) );
 
                     reverse.parentUIObject = brake;
                     reverse.pixelsFromBottom( -(int)( padding * 2.0f ) );
@@ -1741,7 +1739,7 @@ public class MainGUI2 : MonoBehaviour {
                 {
                     brake.pixelsFromRight( (int)( brake.height / padding * 2.0f ), padding );
                     throttle.pixelsFromRight( -(int)( throttle.height / padding * 3.0f ), padding );
-                    speedometer.pixelsFromBottomLeft( (int)( (float)padding / scaleFactor / 2.0f ), (int)( (float)padding / scaleFactor / 2.0f ) );
+                    speedometer.pixelsFromBottomLeft( (int)( padding / scaleFactor / 2.0f ), (int)( padding / scaleFactor / 2.0f ) );
 
                     reverse.parentUIObject = brake;
                     reverse.pixelsFromBottom( -(int)( padding * 2.0f ) );
