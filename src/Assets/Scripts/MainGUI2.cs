@@ -1417,7 +1417,7 @@ public class MainGUI2 : MonoBehaviour {
 
     void OnControlLayoutChange(UIStateButton sender, int state)
     {
-        GameManager.controlLayout = (ControlLayout)((int)System.Enum.Parse(typeof(ControlLayout), state.ToString()));
+        GameManager.controlLayout = (ControlLayout)state;
         ChangeControls();
     }
 
