@@ -471,9 +471,9 @@ public class MainGUI2 : MonoBehaviour {
         levelSelectLayout = new UIHorizontalLayout( (int)(padding/scaleFactor) );
 
         string[] levelButtonsTextures = new[] {"levelButtonUp.png", "levelButton.png"};
-        float tmp = 0.9f;
+        float levelButtonScale = 0.9f;
         level1 = UIStateButton.create(menuToolkit, levelButtonsTextures, levelButtonsTextures);
-        level1.scale = scaleFactorVector3 * tmp;
+        level1.scale = scaleFactorVector3 * levelButtonScale;
         level1.onStateChange += OnLevelPressed;
         var level1Locked = text.addTextInstance("Course " + 1, 0, -1);
         level1Locked.color = Color.white;
@@ -499,7 +499,7 @@ public class MainGUI2 : MonoBehaviour {
         
         
         level2 = UIStateButton.create(menuToolkit, levelButtonsTextures, levelButtonsTextures);
-        level2.scale = scaleFactorVector3 * tmp;
+        level2.scale = scaleFactorVector3 * levelButtonScale;
         level2.onStateChange += OnLevelPressed;
         var level2Locked = text.addTextInstance("Course " + 2, 0, -1);
         level2Locked.color = Color.gray;
@@ -524,7 +524,7 @@ public class MainGUI2 : MonoBehaviour {
         levelSelectLayout.addChild(level2);
         
         level3 = UIStateButton.create(menuToolkit, levelButtonsTextures, levelButtonsTextures);
-        level3.scale = scaleFactorVector3 * tmp;
+        level3.scale = scaleFactorVector3 * levelButtonScale;
         level3.onStateChange += OnLevelPressed;
         var level3Locked = text.addTextInstance("Course " + 3, 0, -1);
         level3Locked.color = Color.gray;
@@ -550,7 +550,7 @@ public class MainGUI2 : MonoBehaviour {
         levelSelectLayout.addChild(level3);
         
         level4 = UIStateButton.create(menuToolkit, levelButtonsTextures, levelButtonsTextures);
-        level4.scale = scaleFactorVector3 * tmp;
+        level4.scale = scaleFactorVector3 * levelButtonScale;
         level4.onStateChange += OnLevelPressed;
         var level4Locked = text.addTextInstance("Course " + 4, 0, -1);
         level4Locked.color = Color.gray;
@@ -576,7 +576,7 @@ public class MainGUI2 : MonoBehaviour {
         levelSelectLayout.addChild(level4);
         
         level5 = UIStateButton.create(menuToolkit, levelButtonsTextures, levelButtonsTextures);
-        level5.scale = scaleFactorVector3 * tmp;
+        level5.scale = scaleFactorVector3 * levelButtonScale;
         level5.onStateChange += OnLevelPressed;
         var level5Locked = text.addTextInstance("Course " + 5, 0, -1);
         level5Locked.color = Color.gray;
@@ -1580,28 +1580,28 @@ public class MainGUI2 : MonoBehaviour {
                         {
                             if (xml.isOpeningTag)
                             {
-                                string temp = string.Empty;
+                                string pageText = string.Empty;
                                 while(xml.Read("Page"))
                                 {
                                     if(xml.isOpeningTag && xml.tagName == "Header")
                                     {
-                                        temp += WrapText(xml.content) + "\n\n";
+                                        pageText += WrapText(xml.content) + "\n\n";
                                     }
                                     else if(xml.isOpeningTag && xml.tagName == "P1")
                                     {
-                                        temp += WrapText(xml.content) + "\n\n";
+                                        pageText += WrapText(xml.content) + "\n\n";
                                     }
                                     else if(xml.isOpeningTag && xml.tagName == "P2")
                                     {
-                                        temp += WrapText(xml.content) + "\n\n";
+                                        pageText += WrapText(xml.content) + "\n\n";
                                     }
                                     else if(xml.isOpeningTag && xml.tagName == "P3")
                                     {
-                                        temp += WrapText(xml.content) + "\n\n";
+                                        pageText += WrapText(xml.content) + "\n\n";
                                     }
                                 }
 
-                                handbookTextPages.Add(temp);
+                                handbookTextPages.Add(pageText);
                             }
                         }
                     }
