@@ -1647,15 +1647,15 @@ public class MainGUI2 : MonoBehaviour {
         jointLimit.spring = tunings.frontStiffness;
         jointLimit.damper = tunings.frontDampening;
         frontSusp.GetComponent<ConfigurableJoint>().linearLimit = jointLimit;
-        jointLimit.spring = tunings.frontStiffness*2;
-        jointLimit.damper = tunings.frontDampening*1.33f;
+        jointLimit.spring = tunings.frontStiffness*stiffnessMultiplier;
+        jointLimit.damper = tunings.frontDampening*dampeningMultiplier;
         frontSusp.GetComponent<ConfigurableJoint>().angularZLimit = jointLimit;
         
         jointLimit.spring = tunings.rearStiffness;
         jointLimit.damper = tunings.rearDampening;
         rearSusp.GetComponent<ConfigurableJoint>().linearLimit = jointLimit;
-        jointLimit.spring = tunings.rearStiffness*2;
-        jointLimit.damper = tunings.rearDampening*1.33f;
+        jointLimit.spring = tunings.rearStiffness*stiffnessMultiplier;
+        jointLimit.damper = tunings.rearDampening*dampeningMultiplier;
         rearSusp.GetComponent<ConfigurableJoint>().angularZLimit = jointLimit;
     }
 
