@@ -94,8 +94,7 @@ public static class SaveManager {
 	public static string GetTimeString(int recordIndex){
 		string recordTimeString = string.Format("RecordTimeString{0}", recordIndex);
 		if(PlayerPrefs.HasKey(recordTimeString)){
-			string recordString = string.Format("RecordTimeString{0}", recordIndex);
-			return PlayerPrefs.GetString(recordString);
+			return PlayerPrefs.GetString(recordTimeString);
 		}else{
 			return "-:--.---";
 		}
