@@ -177,14 +177,14 @@ public static class SaveManager {
 		PlayerPrefs.SetString(recordTimeString, time);
 	}
 	
-	public static void SetNameString(int recordIndex, string time){
+	public static void SetNameString(int recordIndex, string name){
 		string recordString = string.Format("NameString{0}", recordIndex);
-		PlayerPrefs.SetString(recordString, time);
+		PlayerPrefs.SetString(recordString, name);
 	}
 	
-	public static void SetCarString(int recordIndex, string time){
+	public static void SetCarString(int recordIndex, string car){
 		string recordString = string.Format("CarString{0}", recordIndex);
-		PlayerPrefs.SetString(recordString, time);
+		PlayerPrefs.SetString(recordString, car);
 	}
 
 	public static void SetHighScoreInfo(HighScoreInfo scoreInfo){
