@@ -58,8 +58,8 @@ public static class EventManager {
 	public delegate void TurnAroundShowHandler(bool shouldHide);
 	public static event TurnAroundShowHandler OnTurnAround;
 	
-	public delegate void IsTurnedAroundHandler();
-	public static event IsTurnedAroundHandler OnResetPressed;
+	public delegate void ResetPressedHandler();
+	public static event ResetPressedHandler OnResetPressed;
 	
 	public delegate void TimeHandler(float time);
 	public static event TimeHandler OnTime;
