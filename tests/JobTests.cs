@@ -122,6 +122,7 @@ public class JobTests
 			GameObject.Find("susp front").GetComponent<ConfigurableJoint>().linearLimit = new SoftJointLimit();
 			play.Do("tap drop.png", "wait 0.1");
 			Assert.Contains("linearLimit = (spring 3000, damper 37)", play.Do("inspect \"susp front\""));
+			Assert.Contains("CharacterShadow", play.Do("inspect \"Directional light\""));
 			play.Do("tap continue.png", "wait 1.1");
 			Assert.Equal("3000,37,1800,37", PlayerPrefs.GetString("Tuning1"));
 			Assert.Equal(2, Application.loadedLevel);
@@ -163,10 +164,16 @@ public class JobTests
 			Assert.Contains("text \"Go!\"", go);
 			Assert.Contains("(sound: bleep)", go);
 			Assert.Contains("text \"0:00.", go);
+			GameObject.Find("Front Right Wheel").transform.localPosition += new Vector3(0, 0.02f, 0);
+			Assert.Contains("(sound: squeak)", play.Do("wait 0.1"));
 			play.Do("hold ThrottleBarSmall.png 0.8 0.5");
 			string wheel = play.Do("inspect \"Rear Left Wheel\"");
 			Assert.Contains("targetAngularVelocity = (-160.0, 0.0, 0.0)", wheel);
 			Assert.Contains("angularXDrive = (mode None, spring 0, damper 0, maximumForce 506)", wheel);
+			GameObject.Find("Rear Right Wheel").rigidbody.angularVelocity = new Vector3(-100, 0, 0);
+			Assert.Contains("targetAngularVelocity = (0.0, 0.0, 0.0)", play.Do("hold reverse.png 0.5 0.2", "inspect \"Front Left Wheel\""));
+			GameObject.Find("Rear Right Wheel").rigidbody.angularVelocity = Vector3.zero;
+			Assert.Contains("targetAngularVelocity = (20.0, 0.0, 0.0)", play.Do("hold reverse.png 0.5 0.2", "inspect \"Front Left Wheel\""));
 			Assert.Contains("text \"+10\"", play.Do("tap resetHazard.png", "wait 1.1", "screen"));
 			GameObject.Find("Vehicle Holder").transform.position = new Vector3(0, 0, 60);
 			Assert.Contains("sprite prog bar.png (x:470, y:620, width:20, height:20) value 0.5", play.Do("wait 0.1", "screen"));

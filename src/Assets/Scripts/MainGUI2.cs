@@ -1509,6 +1509,15 @@ public class MainGUI2 : MonoBehaviour {
         
         Destroy(selectedVehicle.GetComponent<ConfigurableJoint>());
         
+        //give the new truck a shadow
+        CharacterShadow shadow = light.AddComponent<CharacterShadow>();
+        shadow.castingDistance = castingDistance;
+        shadow.targetLayerMask = targetLayerMask;
+        shadow.textureSize = textureSize;
+        shadow.lightness = lightness;
+        shadow.fadeoutTexture = fadeoutTexture;
+        StartCoroutine( CycleShadow() );
+        
         frontSusp = GameObject.Find("susp front").GetComponent<ConfigurableJoint>();
         rearSusp = GameObject.Find("susp rear").GetComponent<ConfigurableJoint>();
 

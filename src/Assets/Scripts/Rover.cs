@@ -179,9 +179,11 @@ public class PlayerCar1 : MonoBehaviour
 			suspensionPositions[i] = wheels[i].transform.localPosition;
 		}	
 		
+		suspensionDistance = 0;
+		
 		for (int i = 0 ; i < 4; i++)
 		{
-			suspensionDistance = Vector3.Distance(suspensionPositions[i], lastSuspensionPositions[i]);
+			suspensionDistance = Mathf.Max(suspensionDistance, Vector3.Distance(suspensionPositions[i], lastSuspensionPositions[i]));
 			lastSuspensionPositions[i] = suspensionPositions[i];
 		}
 		
@@ -231,7 +233,7 @@ public class PlayerCar1 : MonoBehaviour
 			
 			if (shouldReverse)
 			{
-				if (wheelVelocityAvg > -25)
+				if (rrVelocity > -25)
 				{
 					shouldReverse = false;
 					
@@ -306,7 +308,7 @@ public class PlayerCar1 : MonoBehaviour
 	
 	void FixedUpdate()
 	{
-		maxTorque *= Mathf.Clamp(120 - damageTotal, 10, 100) / 100.0f; 
+		float damagedTorque = maxTorque * Mathf.Clamp(120 - damageTotal, 10, 100) / 100.0f; 
 		
 		ClearWheelsInContact();
 		
@@ -323,11 +325,11 @@ public class PlayerCar1 : MonoBehaviour
 		
 		if (shouldReverse)
 		{
-			torque = maxTorque;
+			torque = damagedTorque;
 		}
 		else
 		{
-			torque = maxTorque * GearRatioForTorque[CurrentGear] * TorqueCurve.Evaluate(Mathf.Abs(EngineRPM)/ MaxEngineRPM);
+			torque = damagedTorque * GearRatioForTorque[CurrentGear] * TorqueCurve.Evaluate(Mathf.Abs(EngineRPM)/ MaxEngineRPM);
 		}
 		
 		RearRightLimit.angularXDrive = ChangeMaximumForce(RearRightLimit.angularXDrive, torque);
