@@ -98,7 +98,7 @@ Names with spaces go in quotes: trigger ""LEVEL Finish Line""";
 			case "trigger":
 			case "collide":
 				GameObject target = GameObject.Find(words[1]);
-				GameObject other = words.Count > 2 ? GameObject.Find(words[2]) : null;
+				GameObject other = words.Count > 2 || command == "collide" ? GameObject.Find(words[2]) : null;
 				if (target == null || (words.Count > 2 && other == null)) { output.WriteLine("no such object in the scene"); break; }
 				if (command == "trigger") Host.Send(target, "OnTriggerEnter", other == null ? null : other.GetComponent<Collider>());
 				else

@@ -284,6 +284,8 @@ public class JobTests
 			Assert.DoesNotContain("Spark(Clone)", play.Do("inspect"));
 			Assert.Contains("Dirt Spray(Clone)", play.Do("collide \"Rear Left Wheel\" Dirt 2", "inspect"));
 			Assert.DoesNotContain("Spark(Clone)", play.Do("collide \"Rear Left Wheel\" Rock 0.6", "inspect"));
+			// without the other object the command is unreadable, which the example reports, not a crash
+			Assert.Throws<System.ArgumentOutOfRangeException>(() => play.Do("collide \"Rear Left Wheel\""));
 		}
 	}
 
